@@ -21,6 +21,8 @@ public class TradingManager : MonoBehaviour
     public int maxPoints = 10;
     public float chartWidth = 5f;
     public float chartHeight = 3f;
+    [Header("Настройки цены")]
+    public string priceUrl = "https://free-rates.ru/api/search?q=BTC";
     [Header("Компоненты")]
     public UILineRenderer lineRenderer;
     [SerializeField] private RectTransform chartRectTransform;
@@ -143,7 +145,7 @@ public class TradingManager : MonoBehaviour
     
     private async Task FetchBTCPrice()
     {
-        string url = "https://free-rates.ru/api/search?q=BTC";
+        string url = priceUrl;
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {
             var operation = request.SendWebRequest();

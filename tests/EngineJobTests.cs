@@ -31,10 +31,8 @@ public class EngineJobTests
     [Fact]
     public void ButtonsQuitMinimizeAndOpenTheSite()
     {
-        var manager = new GameObject().AddComponent<TradingManager>();
-        var console = new StringWriter();
-        Console.SetOut(console);
-        Application.isPlaying = true;
+        var manager = Scene.Build(null, default);
+        var console = Harness.CaptureConsole();
         Screen.fullScreen = true;
 
         manager.MinimizeApplication();
