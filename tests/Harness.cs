@@ -12,6 +12,13 @@ static class Harness
         return console;
     }
 
+    /// <summary>Types the amount into the input field and clicks Buy or Sell.</summary>
+    public static void Trade(TradingManager manager, bool buy, string amount)
+    {
+        manager.amountInput.text = amount;
+        if (buy) manager.BuyBTC(); else manager.SellBTC();
+    }
+
     public static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -26,12 +26,6 @@ public class PriceJobTests
         return (Task)Scene.Call(manager, "FetchBTCPrice");
     }
 
-    static void Trade(TradingManager manager, bool buy, string amount)
-    {
-        manager.amountInput.text = amount;
-        if (buy) manager.BuyBTC(); else manager.SellBTC();
-    }
-
     [Fact]
     public async Task LivePriceIsShownAndBadAnswersKeepIt()
     {
@@ -55,7 +49,7 @@ public class PriceJobTests
         await (Task)Scene.Call(manager, "FetchBTCPrice");
         Assert.Equal("n/a", manager.priceText.text);
 
-        Trade(manager, buy: true, "1");
+        Harness.Trade(manager, buy: true, "1");
         Assert.Equal("Успешно куплено 1 BTC за 50000.4$", manager.infoDisplay.text);
     }
 
@@ -64,12 +58,12 @@ public class PriceJobTests
     {
         var manager = await Trading("BTC USD 50000\n");
 
-        Trade(manager, buy: true, "1");
+        Harness.Trade(manager, buy: true, "1");
         Assert.Equal("Баланс: 100000.00$", manager.balanceText.text);
         Assert.Equal("Портфель BTC:1", manager.portfolioText.text);
         Assert.Equal("Успешно куплено 1 BTC за 50000$", manager.infoDisplay.text);
 
-        Trade(manager, buy: true, "3");
+        Harness.Trade(manager, buy: true, "3");
         Assert.Equal("Не хватает баланса!", manager.infoDisplay.text);
         Assert.Equal("Баланс: 100000.00$", manager.balanceText.text);
         Assert.Equal("Портфель BTC:1", manager.portfolioText.text);
@@ -79,19 +73,19 @@ public class PriceJobTests
     public async Task SellingAtANewPriceMovesTheNetWorthAndItsColour()
     {
         var manager = await Trading("BTC USD 50000\n");
-        Trade(manager, buy: false, "1");
+        Harness.Trade(manager, buy: false, "1");
         Assert.Equal("Нет биткоинов для продажи!", manager.infoDisplay.text);
-        Trade(manager, buy: true, "2");
+        Harness.Trade(manager, buy: true, "2");
 
         await Fetch(manager, "BTC USD 40000\n");
-        Trade(manager, buy: false, "1");
+        Harness.Trade(manager, buy: false, "1");
         Assert.Equal("Успешно продано 1 BTC за 40000$", manager.infoDisplay.text);
         Assert.Equal("Баланс: 90000.00$", manager.balanceText.text);
         Assert.Equal("Все средства: 130000$", manager.allMeansDisplay.text);
         Assert.Equal(Color.red, manager.allMeansDisplay.color);
 
         await Fetch(manager, "BTC USD 80000\n");
-        Trade(manager, buy: false, "1");
+        Harness.Trade(manager, buy: false, "1");
         Assert.Equal("Баланс: 170000.00$", manager.balanceText.text);
         Assert.Equal("Портфель BTC:0", manager.portfolioText.text);
         Assert.Equal("Все средства: 170000$", manager.allMeansDisplay.text);

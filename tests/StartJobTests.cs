@@ -30,16 +30,14 @@ public class StartJobTests
         Scene.Call(manager, "Start");
         foreach (string refused in new[] { "", "0" })
         {
-            manager.amountInput.text = refused;
-            manager.BuyBTC();
+            Harness.Trade(manager, buy: true, refused);
             Assert.Equal("Некорректное количество для покупки!", manager.infoDisplay.text);
-            manager.SellBTC();
+            Harness.Trade(manager, buy: false, refused);
             Assert.Equal("Некорректное количество для покупки!", manager.infoDisplay.text);
         }
 
-        manager.amountInput.text = "1";
-        manager.BuyBTC();
-        manager.SellBTC();
+        Harness.Trade(manager, buy: true, "1");
+        Harness.Trade(manager, buy: false, "1");
 
         Assert.Equal("Цена BTC еще не загружена. Подождите...", manager.infoDisplay.text);
         Assert.Equal("Баланс: 150000.00$", manager.balanceText.text);

@@ -33,7 +33,7 @@ public static class RatesServer
                         .Where(entry => entry.Length == 3 && (entry[0] == code || entry[1] == code))
                         .Select(entry => new { from_currency = entry[0], to_currency = entry[1], last_value_raw = entry[2] });
                     context.Response.ContentType = "application/json";
-                    context.Response.Close(JsonSerializer.SerializeToUtf8Bytes(rates.ToList()), false);
+                    context.Response.Close(JsonSerializer.SerializeToUtf8Bytes(rates), false);
                 }
                 catch (IOException)
                 {
