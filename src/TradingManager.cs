@@ -54,7 +54,7 @@ public class TradingManager : MonoBehaviour
     {
         // The invariant culture means only a dot works as the decimal separator; zero and negative
         // amounts are rejected.
-        if (!float.TryParse(amountInput.text, NumberStyles.Any,
+        if (!float.TryParse(amountInput.text, NumberStyles.Float,
             CultureInfo.InvariantCulture, out float amount) || amount <= 0)
         {
             UnityEngine.Debug.LogWarning("Некорректное количество для покупки!");
@@ -94,7 +94,7 @@ public class TradingManager : MonoBehaviour
 
     public void SellBTC()
     {
-        if (!float.TryParse(amountInput.text, NumberStyles.Any,
+        if (!float.TryParse(amountInput.text, NumberStyles.Float,
             CultureInfo.InvariantCulture, out float amount) || amount <= 0)
         {
             UnityEngine.Debug.LogWarning("Некорректное количество для продажи!");

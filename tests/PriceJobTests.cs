@@ -67,6 +67,10 @@ public class PriceJobTests
         Assert.Equal("Не хватает баланса!", manager.infoDisplay.text);
         Assert.Equal("Баланс: 100000.00$", manager.balanceText.text);
         Assert.Equal("Портфель BTC:1", manager.portfolioText.text);
+        // Only a dot is a decimal separator: "0,1" is refused, not read as 1.
+        Harness.Trade(manager, buy: true, "0,1");
+        Assert.Equal("Некорректное количество для покупки!", manager.infoDisplay.text);
+        Assert.Equal("Портфель BTC:1", manager.portfolioText.text);
     }
 
     [Fact]
@@ -76,6 +80,8 @@ public class PriceJobTests
         Harness.Trade(manager, buy: false, "1");
         Assert.Equal("Нет биткоинов для продажи!", manager.infoDisplay.text);
         Harness.Trade(manager, buy: true, "2");
+        Harness.Trade(manager, buy: false, "0,1");
+        Assert.Equal("Портфель BTC:2", manager.portfolioText.text);
 
         await Fetch(manager, "BTC USD 40000\n");
         Harness.Trade(manager, buy: false, "1");
