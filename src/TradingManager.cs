@@ -145,8 +145,7 @@ public class TradingManager : MonoBehaviour
     
     private async Task FetchBTCPrice()
     {
-        string url = priceUrl;
-        using (UnityWebRequest request = UnityWebRequest.Get(url))
+        using (UnityWebRequest request = UnityWebRequest.Get(priceUrl))
         {
             var operation = request.SendWebRequest();
             
