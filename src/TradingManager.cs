@@ -111,17 +111,17 @@ public class TradingManager : MonoBehaviour
         // Selling more than is held is refused, so btcBalance never goes negative.
         if (btcBalance >= amount)
         {
-            float sellAmount = amount * currentPrice;
-            balance += sellAmount;
+            float proceeds = amount * currentPrice;
+            balance += proceeds;
             btcBalance -= amount;
 
-            infoDisplay.text = "Успешно продано " + amount.ToString() + " BTC за " + sellAmount.ToString() + "$";
+            infoDisplay.text = "Успешно продано " + amount.ToString() + " BTC за " + proceeds.ToString() + "$";
             UpdateAllMeans();
 
             portfolioText.text = "Портфель BTC:" + btcBalance.ToString(CultureInfo.InvariantCulture);
             balanceText.text = "Баланс: " + balance.ToString("F2", CultureInfo.InvariantCulture) + "$";
 
-            UnityEngine.Debug.Log($"Продано {amount} BTC за {sellAmount}$");
+            UnityEngine.Debug.Log($"Продано {amount} BTC за {proceeds}$");
         }
         else
         {
@@ -162,11 +162,11 @@ public class TradingManager : MonoBehaviour
                     // The response is a bare JSON array, and JsonUtility cannot parse a top-level
                     // array, so it is wrapped as the "items" field of RateWrapper.
                     string wrappedJson = "{\"items\":" + json + "}";
-                    RateWrapper itemsJson = JsonUtility.FromJson<RateWrapper>(wrappedJson);
+                    RateWrapper rateWrapper = JsonUtility.FromJson<RateWrapper>(wrappedJson);
 
-                    if (itemsJson != null && itemsJson.items != null && itemsJson.items.Length > 0)
+                    if (rateWrapper != null && rateWrapper.items != null && rateWrapper.items.Length > 0)
                     {
-                        foreach (var rate in itemsJson.items)
+                        foreach (var rate in rateWrapper.items)
                         {
                             // Only the first BTC to USD entry is used; the loop stops after it
                             // whether or not its value parses.
@@ -253,12 +253,12 @@ public class TradingManager : MonoBehaviour
         // X spacing is based on maxPoints, not on the current history size, so with fewer points
         // the line fills only part of the width and grows rightward. Example: maxPoints 10, three
         // prices give x at 0, 1/9 and 2/9 of the width from the left edge.
-        int pointsCount = maxPoints - 1;
+        int segmentCount = maxPoints - 1;
 
         List<Vector2> points = new List<Vector2>();
         for (int i = 0; i < priceHistory.Count; i++)
         {
-            float x = (i / (float)pointsCount) * chartWidthPx - chartWidthPx / 2;
+            float x = (i / (float)segmentCount) * chartWidthPx - chartWidthPx / 2;
             float marginPercent = 0.1f;
             float marginPx = chartHeightPx * marginPercent;
             float normalizedY = (priceHistory[i] - minPrice) / priceRange;
