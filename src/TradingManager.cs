@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System;
 using System.Globalization;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 public class TradingManager : MonoBehaviour
 {
@@ -290,10 +289,6 @@ public class TradingManager : MonoBehaviour
     public void MinimizeApplication()
     {
         Screen.fullScreenMode = FullScreenMode.Windowed;
-
-        IntPtr windowHandle = Process.GetCurrentProcess().MainWindowHandle;
-        windowHandle.ToInt32();
-
         Screen.fullScreen = false;
     }
 
